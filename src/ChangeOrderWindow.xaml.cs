@@ -2,7 +2,6 @@ using Puzzle.Predefine.Domains.Services.Order;
 using Puzzle.Predefine.Domains.Services.Quote;
 using Puzzle.Predefine.Enum.Services.Order;
 using Puzzle.Predefine.Interfaces.Services.Order;
-using Puzzle.Predefine.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

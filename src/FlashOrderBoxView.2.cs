@@ -4,36 +4,17 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using FlashOrderBox.DataModels;
-using FlashOrderBox.Util;
-using Puzzle.Interfaces.Services.DataStorage;
 using Puzzle.Interfaces.Infrastructure;
-using Puzzle.Predefine.Classes.Carriers.UIActionReceivers;
-using Puzzle.Predefine.Interfaces.UIActionReceivers;
-using Puzzle.Predefine.UIActionReceivers;
-using Puzzle.Predefine.Interfaces.Services.Command;
-using Puzzle.Predefine.Classes.Carriers;
-using Puzzle.Predefine.UIActionReceivers.UnsubscribeActionReceivers;
-using Puzzle.Domains.Services.Quote;
 using Puzzle.Predefine.Interfaces.Services.Quote;
-using Puzzle.Predefine.Interfaces.Services.Infrastructure;
 using Puzzle.Predefine.Interfaces.Services.Order;
-using Puzzle.Predefine.Interfaces.Services.Setting;
 using System.Threading;
 using System.Windows.Threading;
-using Puzzle.Prism;
 using Puzzle.Predefine.Domains;
-using Puzzle.Predefine.Domains.Widgets;
-using Puzzle.Predefine.Domains.Widgets.Command;
-using Puzzle.Predefine.Domains.Widgets.Adapters;
 using System.Runtime.InteropServices;
 using System.Windows.Input;
-using Puzzle.Predefine.Enums.Basic.HashCodes;
 using Puzzle.Predefine.Domains.Services.Quote;
-using FlashOrderBox.Service;
 using TCoreAPI;
-using Puzzle.Predefine.Enums.Services.Quote;
 using I4Framework;
-using Puzzle.Predefine.Messages.Services.Order;
 
 namespace FlashOrderBox.Views
 {

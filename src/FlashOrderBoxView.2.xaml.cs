@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Prism.Commands;
-using Prism.Events;
 using Puzzle.Predefine.Domains;
-using Puzzle.Predefine.Domains.Services.Account;
 using Puzzle.Predefine.Domains.Services.Order;
 using Puzzle.Predefine.Enum;
 using Puzzle.Predefine.Enum.Services.Order;
@@ -14,13 +11,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Xceed.Wpf.Toolkit;
-using Puzzle.Predefine.Domains.Services.Order.OrderHelper;
-using Puzzle.Predefine.Domains.Services.MarketData;
 using System.Windows.Media.Animation;
 using System.Diagnostics;
-using TCoreAPI.Models;
-using Predefine.View;
-using TCoreAPI.CustomControl;
 using Microsoft.Win32;
 
 namespace FlashOrderBox.Views
@@ -28,6 +20,12 @@ namespace FlashOrderBox.Views
     /// <summary> 快速报单 </summary>
     public partial class FlashOrderBoxView
     {
+		/// <summary>
+		/// Which price triggers a stop order (0, 1 or 2); NewOrderStockFutureOption maps it to the
+		/// order's TouchField.
+		/// </summary>
+		private int StopPriceType = 0;
+
 		/// <summary>
 		/// Turns a click on the panel into order parameters: the order type after trailing remap,
 		/// the TIF chosen from the broker's matrix, and the sliced or iceberg settings. It then

@@ -4,34 +4,19 @@ using System.Windows;
 using System.Windows.Controls;
 using Puzzle.Predefine.Domains.Services.Quote;
 using Puzzle.Predefine.Domains.Services.Order;
-using Prism.Events;
-using Puzzle.Predefine.Interfaces.Events.Order;
 using FlashOrderBox.DataModels;
-using Puzzle.Predefine.Domains.Events;
-using Puzzle.Predefine.Domains.Events.Account;
 using System.Linq;
 using Puzzle.Interfaces.Infrastructure;
 using I4Framework;
 using System.Threading;
 using TradePreferenceSetting;
-using TimeInForceSetting;
 using System.ComponentModel;
 using System.Windows.Media.Effects;
-using Puzzle.Predefine.Utilities;
-using Puzzle.Predefine.Domains.Services.Charts;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using Puzzle.Predefine.Domains.Services.Subscription;
 using Xceed.Wpf.Toolkit;
-using Puzzle.Interfaces.Services.Log;
 using Puzzle.Predefine.Interfaces.Services.Order;
-using Puzzle.Predefine.Interfaces.Services.Store;
-using Puzzle.Predefine.Interfaces.Services.Log;
-using Puzzle.Predefine.Interfaces.Services.Session;
-using FlashOrderBoxSetting;
-using LayoutSetting;
 using System.Diagnostics;
-using Puzzle.Predefine.Domains.Services.Margin;
 
 namespace FlashOrderBox.Views
 {
@@ -486,10 +471,10 @@ namespace FlashOrderBox.Views
                 textBox_qty5.LostKeyboardFocus += textBox_qty_LostKeyboardFocus;
                 textBox_qty6.LostKeyboardFocus += textBox_qty_LostKeyboardFocus;
 
-                btn_BuyOne.Click += btn_BuyOne_Click;
-                btn_Bid.Click += btn_Bid_Click;
-                btn_SellOne.Click += btn_SellOne_Click;
-                btn_Offer.Click += btn_Offer_Click;
+                btn_BuyOne.Click += btn_buy_bid_Click;
+                btn_Bid.Click += btn_sell_bid_Click;
+                btn_SellOne.Click += btn_sell_ask_Click;
+                btn_Offer.Click += btn_buy_ask_Click;
 
                 btn_CancelALL.Click += CancelAll_Click;
                 btn_CancelBuy.Click += btnCancelBuy_Click;
@@ -590,6 +575,75 @@ namespace FlashOrderBox.Views
         void SymbolInfoService_SymbolInfoUpdate()
         {
             OnSymbolClassificationsUpdate();
+        }
+
+        /// <summary>
+        /// Loads the symbol's trade preference: its default order quantity and the step the
+        /// quantity moves by. With none stored, the quantity is one increment.
+        /// </summary>
+        void GetTradePreferenceSetting(string symbol)
+        {
+            TradePreference preference = TradePreference.GetTradePreference(symbol);
+            if (preference == null)
+            {
+                viewModel.NumberSetterControlViewModel.CurrentNumber = IncrementQty;
+                return;
+            }
+            IncrementQty = preference.IncrementQty;
+            viewModel.NumberSetterControlViewModel.CurrentNumber = preference.OrderQty;
+        }
+
+        /// <summary>
+        /// Enables the sub-account rows whose AccountType holds the letter after "TC." in the
+        /// symbol (S, F or O), the same rule as AcceptTradingAccount, then updates the total.
+        /// </summary>
+        void UpdateGroupAccountEnableStatus()
+        {
+            foreach (AccountData ad in this.accountDatas)
+            {
+                if (this.Symbol.StartsWith("TC.S") && ad.AccountType.Contains("S"))
+                {
+                    ad.IsEnabled = true;
+                    ad.Enable = true;
+                }
+                else if (this.Symbol.StartsWith("TC.F") && ad.AccountType.Contains("F"))
+                {
+                    ad.IsEnabled = true;
+                    ad.Enable = true;
+                }
+                else if (this.Symbol.StartsWith("TC.O") && ad.AccountType.Contains("O"))
+                {
+                    ad.IsEnabled = true;
+                    ad.Enable = true;
+                }
+                else
+                {
+                    ad.IsEnabled = false;
+                    ad.Enable = false;
+                }
+            }
+            UpdateGroupAccountOrderQty();
+        }
+
+        /// <summary>
+        /// Asks the order service for the working orders of the account, or of each sub-account of
+        /// a parent group; the answers come through TradeAPI_OnQueryExecutionReport.
+        /// </summary>
+        void QueryExecutionReport()
+        {
+            if (m_tradingAccount == null)
+                return;
+            if (m_tradingAccount.AccountGroupType == AccountGroupType.ParentGroup)
+            {
+                foreach (var subAccount in m_tradingAccount.SubAccounts)
+                {
+                    TradeAPI.QueryExecutionReport(subAccount.BrokerId, subAccount.AccountId, string.Empty);
+                }
+            }
+            else
+            {
+                TradeAPI.QueryExecutionReport(m_tradingAccount.BrokerId, m_tradingAccount.AccountId, string.Empty);
+            }
         }
     }
 }

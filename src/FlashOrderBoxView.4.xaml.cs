@@ -7,7 +7,6 @@ using Puzzle.Predefine.Domains;
 using Puzzle.Predefine.Enum;
 using Puzzle.Predefine.Interfaces.Services.Order;
 using Puzzle.Predefine.Domains.Services.Order;
-using Puzzle.Predefine.Domains.Services.Market;
 using Puzzle.Predefine.Domains.Services.Quote;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 
@@ -15,14 +14,9 @@ using Puzzle.Interfaces.Infrastructure;
 using Prism.Ioc;
 
 using System.Windows.Threading;
-using Puzzle.Infrastructure.Serialization;
 using System.Threading;
 
-using FlashOrderBox.InTerface;
 using FlashOrderBox.DataModels;
-using I4Trader.Core;
-using FlashOrderBox.Define;
-using FlashOrderBox.Utilities;
 
 namespace FlashOrderBox.Views {
     public partial class FlashOrderBoxView : Puzzle.Predefine.Domains.SimpleSymbolWidget {
@@ -94,7 +88,7 @@ namespace FlashOrderBox.Views {
                                             // The current account is republished after every
                                             // direct symbol switch, so listeners on this channel
                                             // see the account paired with the new instrument.
-                                            ApplyAccount(m_tradingAccount);
+                                            ApplyTradingAccount(m_tradingAccount);
                                         } else {
                                             //全部切換
                                             List<SymbolInfoBase> symbolInfoBaseData = eventPlatformArgs.Args as List<SymbolInfoBase>;
@@ -113,7 +107,7 @@ namespace FlashOrderBox.Views {
                                                         this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(() => {
                                                             this.Tag = symbolInfo.Name;
                                                         }));
-                                                        ApplyAccount(m_tradingAccount);
+                                                        ApplyTradingAccount(m_tradingAccount);
                                                     } else {
 
                                                         this.mdiWindow.AddTab(symbolInfoBaseData[i1], symbolInfoBaseData[i1].Name, i1 == 0);
@@ -140,7 +134,7 @@ namespace FlashOrderBox.Views {
                                             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(() => {
                                                 this.Tag = symbolInfo.Name;
                                             }));
-                                            ApplyAccount(m_tradingAccount);
+                                            ApplyTradingAccount(m_tradingAccount);
                                         } else {
                                             this.mdiWindow.AddMdiChild(newSymbolInfoBase, newSymbolInfoBase.Name);
                                         }
@@ -159,7 +153,7 @@ namespace FlashOrderBox.Views {
                                                     this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(() => {
                                                         this.Tag = symbolInfo.Name;
                                                     }));
-                                                    ApplyAccount(m_tradingAccount);
+                                                    ApplyTradingAccount(m_tradingAccount);
                                                 } else {
                                                     this.mdiWindow.AddMdiChild(newsymbolInfoBaseData[i1], newsymbolInfoBaseData[i1].Name);
                                                 }
@@ -277,7 +271,7 @@ namespace FlashOrderBox.Views {
         /// Publishes the given account on this window's channel; tradingAccount may be null and is
         /// sent as is.
         /// </summary>
-        private void ApplyAccount(TradingAccount tradingAccount) {
+        private void ApplyTradingAccount(TradingAccount tradingAccount) {
             AccountApplyEventPlatformArgs eventPlatformArgs = new AccountApplyEventPlatformArgs(this, channel);
             eventPlatformArgs.TradingAccount = tradingAccount;
             this.eventPlatform.Publish(eventPlatformArgs);
@@ -517,7 +511,7 @@ namespace FlashOrderBox.Views {
         /// Resets every ladder row and every price and volume tracker, so a new instrument starts
         /// from blank values.
         /// </summary>
-        private void ClearDataGrid() {
+        private void ResetData() {
             try {
                 saveQuoteData.Clear();
 
@@ -621,6 +615,10 @@ namespace FlashOrderBox.Views {
                 rho = "";
 
                 QuoteSummary.ClearData();
+
+                // Marks the reset done; ChangeSize rebuilds the rows only after it.
+                isResetData = true;
+                alreadyResetData = true;
             } catch (Exception ex) {
                 commonLogs.Error(this, ex);
             }

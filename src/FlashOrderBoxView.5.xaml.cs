@@ -1,15 +1,7 @@
 using FlashOrderBox.DataModels;
-using FlashOrderBox.Reports;
-using I4Framework.SkinHelper;
 using Puzzle.Interfaces.Infrastructure;
-using Puzzle.Predefine.Business;
-using Puzzle.Predefine.Constant;
 using Puzzle.Predefine.Domains;
 using Puzzle.Predefine.Interfaces.Services.Order;
-using Puzzle.Predefine.Models;
-using Puzzle.Predefine.Models.Live;
-using Puzzle.Predefine.Models.Order;
-using Puzzle.Predefine.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,26 +9,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using TCoreAPI.Service;
-using CyvoNia;
-using CyvoNia.HostCenter;
-using CyvoNia.Loader;
-using CyvoNia.Log;
-using CyvoNia.Properties;
-using CyvoNia.Property;
-using CyvoNia.Symbol.R3;
-using CyvoNia.Symbol.R3.Request;
-using CyvoNia.Symbol.R3.Response;
-using Puzzle.Predefine.Helper;
 
-using NgWSAPI;
-using IQuoteAPI;
-using IAccountAPI;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using static Puzzle.Predefine.Constant.CommonDefine;
 using Xceed.Wpf.Toolkit;
-using FlashOrderBox.Tables;
 
 #nullable disable
 namespace FlashOrderBox.Views

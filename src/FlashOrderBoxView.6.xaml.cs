@@ -5,25 +5,14 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using FlashOrderBox.Behavior;
-using FlashOrderBox.DataBind;
 using FlashOrderBox.DataModels;
-using FlashOrderBox.Parameters;
 using FlashOrderBox.ViewModels;
 using I4Framework;
 using Newtonsoft.Json;
-using Predefine.Databases;
-using Predefine.Domains;
-using Predefine.Domains.Services.MM;
-using Predefine.Domains.Services.Order;
 using Predefine.Utilities;
 using Puzzle.Predefine.Domains;
-using Puzzle.Predefine.Domains.Databases;
-using Puzzle.Predefine.Domains.Services.Account;
 using Puzzle.Predefine.Domains.Services.Order;
-using Puzzle.Predefine.Domains.Widgets;
 using TCoreAPI;
-using static Puzzle.Predefine.Domains.Services.Order.Constant;
 
 
 namespace FlashOrderBox.Views
@@ -33,6 +22,10 @@ namespace FlashOrderBox.Views
     /// </summary>
     public partial class FlashOrderBoxView : SimpleSymbolWidget
     {
+        /// <summary>
+        /// The selected account's position and margin, the one row of the position grid.
+        /// </summary>
+        public AccountDataViewModel SelectedAccount = null;
         
         
         

@@ -8,24 +8,15 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using Puzzle.Predefine.Domains;
-using Puzzle.Predefine.Enum.Services.MarketData;
 using Puzzle.Predefine.Enum.Services.Order;
 using Puzzle.Predefine.Domains.Services.Order;
-using Puzzle.Predefine.Domains.Services.MarketData;
-using Puzzle.Predefine.Domains.Services.FuturesProduct;
 using I4Framework;
 using I4Framework.Define;
 using FlashOrderBox.DataModels;
-using FlashOrderBox.Model;
-using FlashOrderBox.ViewModel;
 using System.Threading;
 using System.Windows.Threading;
 using TCoreAPI;
-using FlashOrderBox.BELRILIA;
-using FlashOrderBox.Common;
 using System.Security.Cryptography;
-using FlashOrderBox.Views.PotKettle;
-using Puzzle.Predefine.Util;
 
 
 namespace FlashOrderBox.Views
@@ -35,6 +26,11 @@ namespace FlashOrderBox.Views
     /// </summary>
     public partial class FlashOrderBoxView : Puzzle.Predefine.Domains.SimpleSymbolWidget
     {
+        /// <summary>
+        /// The widget's INI file: column layout, Greeks and trade-quantity choices.
+        /// </summary>
+        public static string user_setting_file = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FlashOrderBox.ini");
+
         private void FloatingTipMergeTick_Opened(object sender, EventArgs e)
         {
             try
@@ -730,7 +726,6 @@ namespace FlashOrderBox.Views
             e.Handled = true;
         }
 
-        bool isColumnHeader = false;
         /// <summary>
         /// Walks up from the clicked element to the nearest cell or column header; a right click on
         /// neither is left alone.
@@ -994,6 +989,48 @@ namespace FlashOrderBox.Views
             {
                 commonLogs.Error(this, ex);
             }
+        }
+
+        /// <summary>
+        /// The Greeks (column5) and trade-quantity (column6) columns take the price column's row
+        /// background while they sit beside it among the shown columns, so the three read as one
+        /// block; elsewhere, or hidden, they keep their own style. Called after their visibility
+        /// or order changed.
+        /// </summary>
+        private void SetPriceBackground()
+        {
+            try
+            {
+                // Columns[2] is the price column; its cells show the row's Color_Price.
+                List<DataGridColumn> shown = myDataGrid.Columns.Where(c => c.Visibility == Visibility.Visible).OrderBy(c => c.DisplayIndex).ToList();
+                int priceIndex = shown.IndexOf(myDataGrid.Columns[2]);
+                List<DataGridColumn> beside = new List<DataGridColumn>();
+                for (int i = priceIndex + 1; priceIndex >= 0 && i < shown.Count && (shown[i] == column5 || shown[i] == column6); i++)
+                    beside.Add(shown[i]);
+                for (int i = priceIndex - 1; i >= 0 && (shown[i] == column5 || shown[i] == column6); i--)
+                    beside.Add(shown[i]);
+
+                column5.CellStyle = GetPriceBackgroundStyle(this.Resources["CellStyle" + SelectedGreeks] as Style, beside.Contains(column5));
+                column6.CellStyle = GetPriceBackgroundStyle(null, beside.Contains(column6));
+            }
+            catch (Exception ex)
+            {
+                commonLogs.Error(this, ex);
+            }
+        }
+
+        /// <summary>
+        /// The column's own style, with the row's price background added when it sits beside the
+        /// price column.
+        /// </summary>
+        private Style GetPriceBackgroundStyle(Style style, bool besidePrice)
+        {
+            if (!besidePrice)
+                return style;
+            Style priceStyle = new Style(typeof(DataGridCell), style);
+            priceStyle.Setters.Add(new Setter(DataGridCell.BackgroundProperty,
+                new System.Windows.Data.Binding("Color_Price") { Converter = this.Resources["ColorCode"] as System.Windows.Data.IValueConverter }));
+            return priceStyle;
         }
 
         /// <summary>

@@ -9,7 +9,6 @@ using Puzzle.Predefine.Domains;
 using Puzzle.Predefine.Domains.Services.Order;
 using I4Framework;
 using I4Framework.Define;
-using FlashOrderBox.Utility;
 using System.Windows.Threading;
 using System.Threading;
 using Puzzle.Interfaces.Infrastructure;
@@ -23,6 +22,11 @@ namespace FlashOrderBox.Views
     /// </summary>
     public partial class FlashOrderBoxView : SimpleSymbolWidget
     {
+        /// <summary>
+        /// The account grid's column chooser, kept to be shown again.
+        /// </summary>
+        private DataGridColumnsView setting_win = null;
+
         public void UpdateLockAccountStatus()
         {            
             if (viewModel.LockAccount)

@@ -10,17 +10,38 @@ using System.Windows.Threading;
 using Puzzle.Predefine.Domains;
 using Puzzle.Predefine.Domains.Services.Quote;
 using TCoreAPI;
-using TCoreAPI.Menu;
-using TCoreAPI.Quote;
 using System.Net.NetworkInformation;
-using TCoreAPI.Framework.UIKits.TransitionAnimations;
-using Puzzle.Predefine.Frame.Views;
 using Newtonsoft.Json;
 
 # endregion
 
 namespace FlashOrderBox.Views {
     public partial class FlashOrderBoxView : SimpleSymbolWidget {
+
+        /// <summary>
+        /// Quote summary of the subscribed symbol, the one row of the quote grid.
+        /// </summary>
+        public DataModels.QuoteSummaryDataViewModel QuoteSummary = null;
+
+        /// <summary>
+        /// m_MarketMax is the largest depth volume times this, so the largest volume bar does not
+        /// fill its cell.
+        /// </summary>
+        private double max_multiplier = 1.2;
+
+        /// <summary>
+        /// Auto-centre: when the mid price has left the centre row, the ladder is centred on it
+        /// again and redrawn. Returns true when it redrew, so the caller skips its own redraw.
+        /// </summary>
+        private bool ToMidPrice() {
+            if (midPrice == long.MinValue || nCenterPrice == long.MinValue)
+                return false;
+            // The centre row covers nMergeTick ticks upward from nCenterPrice.
+            if (midPrice >= nCenterPrice && midPrice < GetUpPrice(Symbol, nCenterPrice, nMergeTick))
+                return false;
+            nCenterPrice = midPrice;
+            return ResetDatagrid();
+        }
 
         /// <summary>
         /// Handles one quote update for the subscribed symbol, or for its underlying when the

@@ -1,18 +1,10 @@
 using I4EventPlatform;
             using I4Framework;
             using Newtonsoft.Json;
-            using Predefine.Domains;
-            using Predefine.Domains.Services.Order;
-            using Predefine.Domains.Services.TradingAccount;
-            using Predefine.Interfaces.Services;
-            using Puzzle.Predefine.CoreAPI.Wpf.Controls;
-            using Puzzle.Predefine.CoreAPI.Wpf.Converters;
             using Puzzle.Predefine.Domains;
             using Puzzle.Predefine.Domains.Services.Order;
             using Puzzle.Predefine.Enum;
-            using Puzzle.Predefine.Factories;
             using Puzzle.Predefine.Interfaces.Services;
-            using Puzzle.Predefine.UserControls.Widget;
             using System;
             using System.Collections.Concurrent;
             using System.Collections.Generic;
@@ -27,9 +19,9 @@ using I4EventPlatform;
             using TCoreAPI;
             using Xceed.Wpf.Toolkit;
             using Puzzle.Interfaces.Infrastructure;
-            using Puzzle.Predefine.Models;
             using System.Collections.ObjectModel;
             using FlashOrderBox.DataModels;
+            using FlashOrderBox.ViewModels;
 namespace FlashOrderBox.Views
 {
     /// <summary>
@@ -124,6 +116,20 @@ namespace FlashOrderBox.Views
         public int nMergeTick = 1;
 
         private IGobalSetting _gobalSetting = null;
+
+        /// <summary>
+        /// The host services, as the module resolved them.
+        /// </summary>
+        private Puzzle.Predefine.Interfaces.Services.Order.IOrderService TradeAPI => FlashOrderBoxModule.OrderService;
+        private Puzzle.Predefine.Interfaces.Services.Quote.IQuoteService QuoteAPI => FlashOrderBoxModule.QuoteService;
+        private IAccountService AccountAPI => FlashOrderBoxModule.AccountService;
+        private ICommonLogs commonLogs => FlashOrderBoxModule.CommonLogs;
+
+        /// <summary>
+        /// Order settings (stop, trailing, OCO, chasing); the constructor binds the setting panels
+        /// to it.
+        /// </summary>
+        public ViewModels.OrderSettingViewModel OrderSetting = null;
         /// <summary>
         /// 可使用之ATM策略清單 格式 ATM1,ATM2,ATM3
         /// </summary>
@@ -861,6 +867,7 @@ namespace FlashOrderBox.Views
                 data.ini();
                 QuoteDataGridItemsSource.Add(data);
             }
+            myDataGrid.ItemsSource = QuoteDataGridItemsSource;
 
             // The global setting is taken from the module's static holder, so the module must set
             // it before any view is built.
@@ -1045,6 +1052,142 @@ namespace FlashOrderBox.Views
                 MenuItem item2 = (item.Tag) as MenuItem;
                 item2.IsChecked = item.IsChecked;
                 Item_Click(item2, null);
+            }
+        }
+
+        /// <summary>
+        /// Fills list_menuItem with one checkable item per switch the constructor reads. Built on
+        /// the first load only, so later loads keep the items and their checks.
+        /// </summary>
+        private void SetSettingItem()
+        {
+            if (list_menuItem.Count > 0)
+                return;
+            list_menuItem.Add(CreateSettingItem("FlashOrderBox_ShowQuoteInfo", Func.GetResource("FlashOrderBox.Setting.ShowQuoteInfo", "显示报价信息"), FlashOrderBox_ShowQuoteInfo != "0"));
+            list_menuItem.Add(CreateSettingItem("FlashOrderBox_ShowMarketBidAskButton", Func.GetResource("FlashOrderBox.Setting.ShowMarketBidAskButton", "显示市价买卖按钮"), FlashOrderBox_ShowMarketBidAskButton != "0"));
+            list_menuItem.Add(CreateSettingItem("FlashOrderBox_ShowBidAskButton", Func.GetResource("FlashOrderBox.Setting.ShowBidAskButton", "显示买卖价按钮"), FlashOrderBox_ShowBidAskButton != "0"));
+            list_menuItem.Add(CreateSettingItem("FlashOrderBox_ShowFlatButton", Func.GetResource("FlashOrderBox.Setting.ShowFlatButton", "显示全平按钮"), FlashOrderBox_ShowFlatButton == "1"));
+            list_menuItem.Add(CreateSettingItem("FlashOrderBox_ShowCloseNetButton", Func.GetResource("FlashOrderBox.Setting.ShowCloseNetButton", "显示平净仓按钮"), FlashOrderBox_ShowCloseNetButton == "1"));
+            list_menuItem.Add(CreateSettingItem("FlashOrderBox_ShowReverseButton", Func.GetResource("FlashOrderBox.Setting.ShowReverseButton", "显示反手按钮"), FlashOrderBox_ShowReverseButton == "1"));
+            list_menuItem.Add(CreateSettingItem("FlashOrderBox_ShowAutoChasing", Func.GetResource("FlashOrderBox.Setting.ShowAutoChasing", "显示自动追价"), FlashOrderBox_ShowAutoChasing != "0"));
+            list_menuItem.Add(CreateSettingItem("FlashOrderBox_AutoCenterPrice", Func.GetResource("FlashOrderBox.Setting.AutoCenterPrice", "自动对齐最优五档"), FlashOrderBox_AutoCenterPrice == "1"));
+            list_menuItem.Add(CreateSettingItem("FlashOrderBox_ShowATMStrategy", Func.GetResource("FlashOrderBox.Setting.ShowATMStrategy", "显示ATM策略"), FlashOrderBox_ShowATMStrategy != "0"));
+
+            item_ShowGroupAccountSetting = CreateSettingItem("FlashOrderBox_ShowGroupAccountSetting", Func.GetResource("FlashOrderBox.Setting.ShowGroupAccountSetting", "显示群组帐号设定"), FlashOrderBox_ShowGroupAccountSetting == "1");
+            // Shown only for a group account; AcceptTradingAccount switches it on later accounts.
+            if (m_tradingAccount == null || m_tradingAccount.AccountGroupType != AccountGroupType.GroupAccount)
+                item_ShowGroupAccountSetting.Visibility = Visibility.Collapsed;
+            list_menuItem.Add(item_ShowGroupAccountSetting);
+        }
+
+        /// <summary>
+        /// The Tag holds the setting key, which Item_Click stores the switch under.
+        /// </summary>
+        private MenuItem CreateSettingItem(string key, object header, bool isChecked)
+        {
+            MenuItem item = new MenuItem();
+            item.Header = header;
+            item.IsCheckable = true;
+            item.IsChecked = isChecked;
+            item.Tag = key;
+            return item;
+        }
+
+        /// <summary>
+        /// Applies a switch from the settings menu the way the constructor does and stores it
+        /// under the key the constructor reads. e is null when called from Item2_Click.
+        /// </summary>
+        private void Item_Click(MenuItem item, RoutedEventArgs e)
+        {
+            try
+            {
+                string key = item.Tag.ToString();
+                string value = item.IsChecked ? "1" : "0";
+                Visibility visibility = item.IsChecked ? Visibility.Visible : Visibility.Collapsed;
+                switch (key)
+                {
+                    case "FlashOrderBox_ShowQuoteInfo":
+                        FlashOrderBox_ShowQuoteInfo = value;
+                        this.dataGrid_quote.Visibility = visibility;
+                        break;
+                    case "FlashOrderBox_ShowMarketBidAskButton":
+                        FlashOrderBox_ShowMarketBidAskButton = value;
+                        this.grid_market_bid_ask_button.Visibility = visibility;
+                        break;
+                    case "FlashOrderBox_ShowBidAskButton":
+                        FlashOrderBox_ShowBidAskButton = value;
+                        this.grid_buy_sell_button.Visibility = visibility;
+                        break;
+                    case "FlashOrderBox_ShowFlatButton":
+                        FlashOrderBox_ShowFlatButton = value;
+                        ChangeGridFlatReverseWidth();
+                        break;
+                    case "FlashOrderBox_ShowCloseNetButton":
+                        FlashOrderBox_ShowCloseNetButton = value;
+                        ChangeGridFlatReverseWidth();
+                        break;
+                    case "FlashOrderBox_ShowReverseButton":
+                        FlashOrderBox_ShowReverseButton = value;
+                        ChangeGridFlatReverseWidth();
+                        break;
+                    case "FlashOrderBox_ShowAutoChasing":
+                        FlashOrderBox_ShowAutoChasing = value;
+                        // The global switch still hides chasing, as in the constructor.
+                        if (value == "0" || Func.GetAppGlobalPermanentData("EnableChasingSetting", "0", false) == "0")
+                        {
+                            checkBox_chase.Visibility = Visibility.Collapsed;
+                            this.OrderSetting.EnableChase = false;
+                        }
+                        else
+                            checkBox_chase.Visibility = Visibility.Visible;
+                        break;
+                    case "FlashOrderBox_AutoCenterPrice":
+                        // Read on every quote, so storing it is enough.
+                        FlashOrderBox_AutoCenterPrice = value;
+                        break;
+                    case "FlashOrderBox_ShowATMStrategy":
+                        FlashOrderBox_ShowATMStrategy = value;
+                        grid_atm_strategy.Visibility = visibility;
+                        if (value == "0")
+                        {
+                            grid_atm_strategy_setting1.Visibility = Visibility.Collapsed;
+                            grid_atm_strategy_setting2.Visibility = Visibility.Collapsed;
+                            grid_atm_strategy_setting3.Visibility = Visibility.Collapsed;
+                        }
+                        else
+                            // Shows the settings panel of the strategy button still checked.
+                            ToggleButton_Click(tBtn_atm1, null);
+                        break;
+                    case "FlashOrderBox_ShowGroupAccountSetting":
+                        // The constructor does not read this switch from the settings, so it is
+                        // only applied, the way AcceptTradingAccount does for a group account.
+                        FlashOrderBox_ShowGroupAccountSetting = value;
+                        grid_group_account.Visibility = visibility;
+                        return;
+                }
+                Func.SetAppCommonProperty(key, value);
+            }
+            catch (Exception ex)
+            {
+                commonLogs.Error(this, ex);
+            }
+        }
+
+        /// <summary>
+        /// Shows only the flat, close-net and reverse buttons whose settings are "1". The three
+        /// sit in one grid, a column each; a hidden button's column gets no width, so the shown
+        /// ones share the row.
+        /// </summary>
+        private void ChangeGridFlatReverseWidth()
+        {
+            Grid grid = btn_flat.Parent as Grid;
+            FrameworkElement[] buttons = { btn_flat, btn_closeNet, btn_reverse };
+            string[] settings = { FlashOrderBox_ShowFlatButton, FlashOrderBox_ShowCloseNetButton, FlashOrderBox_ShowReverseButton };
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                bool show = settings[i] == "1";
+                buttons[i].Visibility = show ? Visibility.Visible : Visibility.Collapsed;
+                grid.ColumnDefinitions[Grid.GetColumn(buttons[i])].Width = show ? new GridLength(1, GridUnitType.Star) : new GridLength(0);
             }
         }
 
@@ -1305,6 +1448,34 @@ namespace FlashOrderBox.Views
                 commonLogs.Error(this, ex);
             }
         }    
+
+        /// <summary>
+        /// 初始化報價摘要QuoteSummaryDataViewModel
+        /// </summary>
+        private void InitializeQuoteSummaryDataViewModel()
+        {
+            try
+            {
+                // One summary row for the subscribed symbol, shown in the quote grid.
+                QuoteSummary = new QuoteSummaryDataViewModel();
+                QuoteSummary.ClearData();
+                quoteSummaryDataViewModels.Add(QuoteSummary);
+                dataGrid_quote.ItemsSource = quoteSummaryDataViewModels;
+            }
+            catch (Exception ex)
+            {
+                commonLogs.Error(this, ex);
+            }
+        }
+
+        /// <summary>
+        /// 初始化下單設定OrderSetting
+        /// </summary>
+        private void InitializeOrderSettingViewModel()
+        {
+            // The constructor sets it as DataContext of the setting panels.
+            OrderSetting = new ViewModels.OrderSettingViewModel();
+        }
         #endregion
     }
 }

@@ -20,6 +20,11 @@ namespace FlashOrderBox.Views
     public partial class FlashOrderBoxView : Puzzle.Predefine.Domains.SimpleSymbolWidget
     {
         /// <summary>
+        /// The instrument last applied to the widget, as ApplySymbol received it.
+        /// </summary>
+        private SymbolInfoBase m_symbolInfoBase = null;
+
+        /// <summary>
         /// Position pushes for every account and symbol arrive here. Only those for the selected
         /// broker and account, and for the current symbol in either its own form or its
         /// ConvertFromHOT form, reach HandlerPosition.
@@ -725,6 +730,26 @@ namespace FlashOrderBox.Views
             }
         }
 
+        /// <summary>
+        /// Recomputes each sub-account row's order quantity from the widget's quantity and shows
+        /// the total of the enabled rows in text_totalOrderQty. Invoked on the UI thread, as
+        /// ApplySymbol may call it from another thread.
+        /// </summary>
+        private void UpdateGroupAccountOrderQty()
+        {
+            Dispatcher.Invoke(() =>
+            {
+                int total = 0;
+                foreach (DataModels.AccountData ad in accountDatas)
+                {
+                    ad.CalcOrderQty();
+                    if (ad.Enable)
+                        total += ad.OrderQty;
+                }
+                text_totalOrderQty.Text = total.ToString();
+            });
+        }
+
         private void ChangeWindowTitle()
         {
             // Sets Tag to the symbol's name, falling back to the symbol code and then to
@@ -744,6 +769,10 @@ namespace FlashOrderBox.Views
                 }
             }, System.Windows.Threading.DispatcherPriority.Background);
         }
+        /// <summary>
+        /// Buffer size of the INI readers below; they double it when a result does not fit.
+        /// </summary>
+        private static int capacity = 1024;
         /// <summary>
         /// 表示ini文件中所有的section,以string数组形式返回
         /// </summary>
@@ -1070,6 +1099,51 @@ namespace FlashOrderBox.Views
                 SetPriceBackground();
             }
             myDataGrid.ColumnDisplayIndexChanged += MyDataGrid_ColumnDisplayIndexChanged;
+        }
+
+        // A column moved by the user: the new order is saved under the key RestoreColumnSetting
+        // reads it from.
+        private void DataGrid_account_ColumnDisplayIndexChanged(object sender, DataGridColumnEventArgs e)
+        {
+            SaveColumnDisplayIndex("ColumnOrder", dataGrid_account);
+        }
+
+        private void DataGrid_position_ColumnDisplayIndexChanged(object sender, DataGridColumnEventArgs e)
+        {
+            SaveColumnDisplayIndex("PositionColumnIndex", dataGrid_position);
+        }
+
+        private void DataGrid_quote_ColumnDisplayIndexChanged(object sender, DataGridColumnEventArgs e)
+        {
+            SaveColumnDisplayIndex("QuoteColumnIndex", dataGrid_quote);
+        }
+
+        private void MyDataGrid_ColumnDisplayIndexChanged(object sender, DataGridColumnEventArgs e)
+        {
+            SaveColumnDisplayIndex("PriceColumnIndex", myDataGrid);
+            // The columns beside the price column may have changed.
+            SetPriceBackground();
+        }
+
+        /// <summary>
+        /// Saves one entry per column, in column order, holding that column's DisplayIndex; for
+        /// example "1,0,2" shows column 1 first. RestoreColumnSetting reads it back the same way.
+        /// </summary>
+        private void SaveColumnDisplayIndex(string key, DataGrid dataGrid)
+        {
+            try
+            {
+                var values = new List<int>();
+                foreach (DataGridColumn column in dataGrid.Columns)
+                {
+                    values.Add(column.DisplayIndex);
+                }
+                TCoreAPI.Util.WriteString(user_setting_section, key, string.Join(",", values), user_setting_file, "utf-8");
+            }
+            catch (Exception ex)
+            {
+                commonLogs.Error(this, ex);
+            }
         }
         #endregion
     }

@@ -1,0 +1,130 @@
+// Stand-in for the Xceed WPF toolkit's spinner controls (the toolkit is not served by the registry):
+// ButtonSpinner shows its content beside an up and a down button and raises Spin for each click;
+// IntegerUpDown is a ButtonSpinner around a text box that holds a whole number.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://schemas.xceed.com/wpf/xaml/toolkit", "Xceed.Wpf.Toolkit")]
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
+namespace Xceed.Wpf.Toolkit
+{
+    public enum SpinDirection { Increase, Decrease }
+
+    public class SpinEventArgs : RoutedEventArgs
+    {
+        public SpinEventArgs(RoutedEvent routedEvent, SpinDirection direction) : base(routedEvent)
+        {
+            Direction = direction;
+        }
+
+        public SpinDirection Direction { get; }
+    }
+
+    [TemplatePart(Name = "PART_IncreaseButton", Type = typeof(ButtonBase))]
+    [TemplatePart(Name = "PART_DecreaseButton", Type = typeof(ButtonBase))]
+    public class ButtonSpinner : ContentControl
+    {
+        public static readonly RoutedEvent SpinEvent = EventManager.RegisterRoutedEvent(
+            "Spin", RoutingStrategy.Bubble, typeof(EventHandler<SpinEventArgs>), typeof(ButtonSpinner));
+
+        static ButtonSpinner()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(ButtonSpinner), new FrameworkPropertyMetadata(typeof(ButtonSpinner)));
+        }
+
+        public event EventHandler<SpinEventArgs> Spin
+        {
+            add { AddHandler(SpinEvent, value); }
+            remove { RemoveHandler(SpinEvent, value); }
+        }
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            if (GetTemplateChild("PART_IncreaseButton") is ButtonBase up)
+                up.Click += (s, e) => OnSpin(SpinDirection.Increase);
+            if (GetTemplateChild("PART_DecreaseButton") is ButtonBase down)
+                down.Click += (s, e) => OnSpin(SpinDirection.Decrease);
+        }
+
+        protected virtual void OnSpin(SpinDirection direction)
+        {
+            RaiseEvent(new SpinEventArgs(SpinEvent, direction));
+        }
+    }
+
+    public class IntegerUpDown : ButtonSpinner
+    {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
+            "Value", typeof(int?), typeof(IntegerUpDown),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
+
+        public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register(
+            "Minimum", typeof(int), typeof(IntegerUpDown), new PropertyMetadata(int.MinValue));
+
+        public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register(
+            "Maximum", typeof(int), typeof(IntegerUpDown), new PropertyMetadata(int.MaxValue));
+
+        public static readonly DependencyProperty IncrementProperty = DependencyProperty.Register(
+            "Increment", typeof(int), typeof(IntegerUpDown), new PropertyMetadata(1));
+
+        private readonly TextBox textBox = new TextBox { BorderThickness = new Thickness(0) };
+
+        public IntegerUpDown()
+        {
+            Content = textBox;
+            textBox.LostFocus += (s, e) => ReadText();
+        }
+
+        public int? Value
+        {
+            get { return (int?)GetValue(ValueProperty); }
+            set { SetValue(ValueProperty, value); }
+        }
+
+        public int Minimum
+        {
+            get { return (int)GetValue(MinimumProperty); }
+            set { SetValue(MinimumProperty, value); }
+        }
+
+        public int Maximum
+        {
+            get { return (int)GetValue(MaximumProperty); }
+            set { SetValue(MaximumProperty, value); }
+        }
+
+        public int Increment
+        {
+            get { return (int)GetValue(IncrementProperty); }
+            set { SetValue(IncrementProperty, value); }
+        }
+
+        private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            IntegerUpDown self = (IntegerUpDown)d;
+            self.textBox.Text = e.NewValue == null ? "" : e.NewValue.ToString();
+        }
+
+        private void ReadText()
+        {
+            int value;
+            if (int.TryParse(textBox.Text, out value))
+                Value = Math.Max(Minimum, Math.Min(Maximum, value));
+            else
+                textBox.Text = Value == null ? "" : Value.ToString();
+        }
+
+        protected override void OnSpin(SpinDirection direction)
+        {
+            ReadText();
+            long next = (long)(Value ?? 0) + (direction == SpinDirection.Increase ? Increment : -Increment);
+            Value = (int)Math.Max(Minimum, Math.Min(Maximum, next));
+            base.OnSpin(direction);
+        }
+    }
+}

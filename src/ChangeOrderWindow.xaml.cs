@@ -76,12 +76,10 @@ namespace FlashOrderBox.Views
         {
             try
             {
-                // Reports are grouped by account, broker and symbol, then by price string; the key
-                // format must match the one the parent builds.
-                string key = parent.SelectedAccount.Account + "," + parent.SelectedAccount.BrokerID + "," + parent.Symbol;
-                if (parent.reportMapbyPrice.TryGetValue(key , out tmpDict))
+                // The working orders the parent keeps for its account and symbol, at the row's price.
+                if (decimal.TryParse(parent.strRpWinPrice , out decimal price))
                 {
-                    if (tmpDict.TryGetValue(parent.strRpWinPrice , out tmpReportMap))
+                    if ((tmpReportMap = parent.reportHelper.GetExecutionReportList(price).ToDictionary(er => er.ReportID)).Count > 0)
                     {
                         foreach (ExecutionReport er in tmpReportMap.Values.ToList())
                         {
@@ -288,12 +286,12 @@ namespace FlashOrderBox.Views
 						
 						
 						
-						commonLogs.Debug("[New Order] 增量 qty=" + target_qty + " side=" + side + " OrderType=" + orderType + "PositionEffect=" + PositionEffect + " TimeInForce=" + TimeInForce  +" price=" + parent.strRpWinPrice + "synthetic" + synthetic , 270 , "image_ok_MouseLeftButtonUp" , "C:\\Projects\\Widgets\\FlashOrderBox\\Views\\ChangeOrderWindow.xaml.cs");
+						commonLogs.Debug("[New Order] 增量 qty=" + qty + " side=" + side + " OrderType=" + orderType + "PositionEffect=" + PositionEffect + " TimeInForce=" + TimeInForce  +" price=" + parent.strRpWinPrice + "synthetic" + synthetic , 270 , "image_ok_MouseLeftButtonUp" , "C:\\Projects\\Widgets\\FlashOrderBox\\Views\\ChangeOrderWindow.xaml.cs");
 						
                         // index stays at list_report.Count when no report matched the price, so no
                         // order is sent in that case.
                         if (target_qty > 0 && index < list_report.Count)
-                            parent.NewOrderStockFutureOption(target_qty , side , PositionEffect , orderType , TimeInForce , parent.strRpWinPrice , synthetic);
+                            parent.NewOrderStockFutureOption(qty , side , PositionEffect , orderType , TimeInForce , parent.strRpWinPrice , synthetic);
 
                     }
                     

@@ -477,6 +477,8 @@ namespace FlashOrderBox.Views
             if (string.IsNullOrEmpty(symbol)) return;
             try
             {
+                // SubedSymbol holds the converted contract, as DoSubSymbol subscribed it.
+                symbol = ConvertFromHOT(symbol);
                 // Only the symbol now subscribed can be unsubscribed, which prevents a double
                 // unsubscribe.
                 if (string.IsNullOrEmpty(SubedSymbol) || SubedSymbol != symbol) return;
@@ -565,8 +567,7 @@ namespace FlashOrderBox.Views
                     if (price != ChangeOrderPrice) //更改委託價格
                     {
                         List<Puzzle.Predefine.Domains.Services.Order.ExecutionReport> temp = new List<Puzzle.Predefine.Domains.Services.Order.ExecutionReport>();
-                        // This looks up the bid merge map on the buy side; the sell handler below
-                        // uses the same bid map.
+                        // The buy side looks up the bid merge map; the sell handler below the ask map.
                         if (dict_bid_merge_price.ContainsKey(ChangeOrderPrice))
                         {
                             foreach (decimal p in dict_bid_merge_price[ChangeOrderPrice])//下單價格多筆
@@ -650,9 +651,9 @@ namespace FlashOrderBox.Views
                     if (price != ChangeOrderPrice) //更改委託價格
                     {
                         List<Puzzle.Predefine.Domains.Services.Order.ExecutionReport> temp = new List<Puzzle.Predefine.Domains.Services.Order.ExecutionReport>();
-                        if (dict_bid_merge_price.ContainsKey(ChangeOrderPrice))
+                        if (dict_ask_merge_price.ContainsKey(ChangeOrderPrice))
                         {
-                            foreach (decimal p in dict_bid_merge_price[ChangeOrderPrice])
+                            foreach (decimal p in dict_ask_merge_price[ChangeOrderPrice])
                             {
                                 var tt = reportHelper.GetExecutionReportList(p);
                                 foreach (var t in tt) //一筆p有多筆ORDER
@@ -820,6 +821,18 @@ namespace FlashOrderBox.Views
 
                 string strPrice = tag.Tag.ToString();
                 commonLogs.Debug(this, "[Grid_MouseLeftButtonUp_Report] strPrice = " + strPrice.ToString());
+
+                // Opens the change-quantity popup for this cell's side at the row's price, except
+                // while a move-orders click is armed.
+                if (!enableChangePrice)
+                {
+                    int side = tag.Name == "grid_ReportSell" ? 2 : 1;
+                    changeVolumePrice = strRpWinPrice;
+                    enableChangeBuyVolume = side == 1;
+                    enableChangeSellVolume = side == 2;
+                    changeOrderWin = new ChangeOrderWindow(this, side, 0);
+                    changeOrderWin.Show();
+                }
 
                 e.Handled = true;
             }

@@ -575,8 +575,8 @@ namespace FlashOrderBox.Views
     {
       try
       {
-        // 0 means not yet set, so the current centerLinePrice is taken as the starting value.
-        if (this.last_centerLinePrice == 0L)
+        // long.MinValue means not yet set, so the current centerLinePrice is taken as the starting value.
+        if (this.last_centerLinePrice == long.MinValue)
           this.last_centerLinePrice = this.centerLinePrice;
         // Stops two rows before the end so that index + 1 is always valid; the last two rows are
         // never recoloured here.

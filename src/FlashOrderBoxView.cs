@@ -76,10 +76,9 @@ namespace FlashOrderBox.Views {
 
                     // Prices are fixed-point longs, and long.MinValue marks an absent side.
                     // Dividing by 10^10 turns the raw difference into a decimal. For example, a
-                    // raw Bid - Ask of -5000000000 gives "-0.5". The sign is bid minus ask, so a
-                    // normal book shows a negative spread.
+                    // raw Ask - Bid of 5000000000 gives "0.5".
                     if (quote.Bid != long.MinValue && quote.Ask != long.MinValue)
-                        QuoteSummary.Spread = ((decimal)(quote.Bid - quote.Ask) / 10000000000M).ToString();
+                        QuoteSummary.Spread = ((decimal)(quote.Ask - quote.Bid) / 10000000000M).ToString();
                     else
                         QuoteSummary.Spread = "-";
                     QuoteSummary.Open = quote.OpeningPriceString;

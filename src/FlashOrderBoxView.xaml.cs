@@ -731,7 +731,7 @@ namespace FlashOrderBox.Views
         /// <summary>
         /// 處理回報輔助類別
         /// </summary>
-        private readonly ReportHelper reportHelper = new ReportHelper();
+        public readonly ReportHelper reportHelper = new ReportHelper();
 
         private Dictionary<string, decimal> dict_acc_ExcessEquity = new Dictionary<string, decimal>();
         private bool isFirstLoaded = false;

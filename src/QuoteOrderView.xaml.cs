@@ -521,19 +521,19 @@ namespace FlashOrderBox.Views
                                 textBox.Text = btn_1.Content.ToString();
                                 break;
                             case "2":
-                                btn_5.Content = iqty.ToString();
+                                textBox.Text = btn_5.Content.ToString();
                                 break;
                             case "3":
-                                btn_10.Content = iqty.ToString();
+                                textBox.Text = btn_10.Content.ToString();
                                 break;
                             case "4":
-                                btn_20.Content = iqty.ToString();
+                                textBox.Text = btn_20.Content.ToString();
                                 break;
                             case "5":
-                                btn_50.Content = iqty.ToString();
+                                textBox.Text = btn_50.Content.ToString();
                                 break;
                             case "6":
-                                btn_100.Content = iqty.ToString();
+                                textBox.Text = btn_100.Content.ToString();
                                 break;
                         }
                     }

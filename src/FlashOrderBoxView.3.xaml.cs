@@ -601,26 +601,11 @@ namespace FlashOrderBox.Views
         {
             foreach (AccountData ad in this.accountDatas)
             {
-                if (this.Symbol.StartsWith("TC.S") && ad.AccountType.Contains("S"))
-                {
-                    ad.IsEnabled = true;
-                    ad.Enable = true;
-                }
-                else if (this.Symbol.StartsWith("TC.F") && ad.AccountType.Contains("F"))
-                {
-                    ad.IsEnabled = true;
-                    ad.Enable = true;
-                }
-                else if (this.Symbol.StartsWith("TC.O") && ad.AccountType.Contains("O"))
-                {
-                    ad.IsEnabled = true;
-                    ad.Enable = true;
-                }
-                else
-                {
-                    ad.IsEnabled = false;
-                    ad.Enable = false;
-                }
+                bool fits = (this.Symbol.StartsWith("TC.S") && ad.AccountType.Contains("S"))
+                    || (this.Symbol.StartsWith("TC.F") && ad.AccountType.Contains("F"))
+                    || (this.Symbol.StartsWith("TC.O") && ad.AccountType.Contains("O"));
+                ad.IsEnabled = fits;
+                ad.Enable = fits;
             }
             UpdateGroupAccountOrderQty();
         }

@@ -39,7 +39,9 @@ namespace FlashOrderBox.Views {
             // The centre row covers nMergeTick ticks upward from nCenterPrice.
             if (midPrice >= nCenterPrice && midPrice < GetUpPrice(Symbol, nCenterPrice, nMergeTick))
                 return false;
-            nCenterPrice = midPrice;
+            // The new centre is the tick the mid price falls on or above, so the rows stay on ticks.
+            long tick = (long)(ticksize * 10000000000M);
+            nCenterPrice = tick > 0 ? midPrice - midPrice % tick : midPrice;
             return ResetDatagrid();
         }
 

@@ -4,4 +4,11 @@ namespace Puzzle.Predefine.Interfaces.Culture
     public interface ILanguageSupport
     {
     }
+
+    /// <summary>
+    /// The host's language service; the module calls nothing on it.
+    /// </summary>
+    public class LanguageSupport : ILanguageSupport
+    {
+    }
 }

@@ -94,6 +94,8 @@ namespace Puzzle.Predefine.Enum
         ChangeSymbol,
         TradingAccountSelected,
         SetSyncSymbol,
+        // The widget's own messages: they come back to it on its channel, so they must not read
+        // as TradingAccountSelected.
         AccountApply,
         AccountLock
     }

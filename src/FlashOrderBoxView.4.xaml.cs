@@ -88,7 +88,7 @@ namespace FlashOrderBox.Views {
                                             // The current account is republished after every
                                             // direct symbol switch, so listeners on this channel
                                             // see the account paired with the new instrument.
-                                            ApplyTradingAccount(m_tradingAccount);
+                                            ApplyAccount(m_tradingAccount);
                                         } else {
                                             //全部切換
                                             List<SymbolInfoBase> symbolInfoBaseData = eventPlatformArgs.Args as List<SymbolInfoBase>;
@@ -107,7 +107,7 @@ namespace FlashOrderBox.Views {
                                                         this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(() => {
                                                             this.Tag = symbolInfo.Name;
                                                         }));
-                                                        ApplyTradingAccount(m_tradingAccount);
+                                                        ApplyAccount(m_tradingAccount);
                                                     } else {
 
                                                         this.mdiWindow.AddTab(symbolInfoBaseData[i1], symbolInfoBaseData[i1].Name, i1 == 0);
@@ -134,7 +134,7 @@ namespace FlashOrderBox.Views {
                                             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(() => {
                                                 this.Tag = symbolInfo.Name;
                                             }));
-                                            ApplyTradingAccount(m_tradingAccount);
+                                            ApplyAccount(m_tradingAccount);
                                         } else {
                                             this.mdiWindow.AddMdiChild(newSymbolInfoBase, newSymbolInfoBase.Name);
                                         }
@@ -153,7 +153,7 @@ namespace FlashOrderBox.Views {
                                                     this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(() => {
                                                         this.Tag = symbolInfo.Name;
                                                     }));
-                                                    ApplyTradingAccount(m_tradingAccount);
+                                                    ApplyAccount(m_tradingAccount);
                                                 } else {
                                                     this.mdiWindow.AddMdiChild(newsymbolInfoBaseData[i1], newsymbolInfoBaseData[i1].Name);
                                                 }
@@ -184,9 +184,9 @@ namespace FlashOrderBox.Views {
                                 List<TradingAccount> accounts = TradeAPI.GetTradingAccount();
                                 foreach (TradingAccount account in accounts) {
                                     if (account.BrokerId == this.m_broker && account.AccountId == this.m_account) {
-                                        // ApplyTradingAccount runs before AcceptTradingAccount for
+                                        // ApplyAccount runs before AcceptTradingAccount for
                                         // the matched account; keep that order.
-                                        ApplyTradingAccount(account);
+                                        ApplyAccount(account);
                                         commonLogs.Debug(this, "[OnEventPlatformMessage] TradingAccountSelected " + account.BrokerId + " " + account.AccountId);
                                         AcceptTradingAccount(account);
                                         break;
@@ -271,7 +271,7 @@ namespace FlashOrderBox.Views {
         /// Publishes the given account on this window's channel; tradingAccount may be null and is
         /// sent as is.
         /// </summary>
-        private void ApplyTradingAccount(TradingAccount tradingAccount) {
+        private void ApplyAccount(TradingAccount tradingAccount) {
             AccountApplyEventPlatformArgs eventPlatformArgs = new AccountApplyEventPlatformArgs(this, channel);
             eventPlatformArgs.TradingAccount = tradingAccount;
             this.eventPlatform.Publish(eventPlatformArgs);

@@ -66,12 +66,6 @@ namespace Xceed.Wpf.Toolkit
         public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register(
             "Minimum", typeof(int), typeof(IntegerUpDown), new PropertyMetadata(int.MinValue));
 
-        public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register(
-            "Maximum", typeof(int), typeof(IntegerUpDown), new PropertyMetadata(int.MaxValue));
-
-        public static readonly DependencyProperty IncrementProperty = DependencyProperty.Register(
-            "Increment", typeof(int), typeof(IntegerUpDown), new PropertyMetadata(1));
-
         private readonly TextBox textBox = new TextBox { BorderThickness = new Thickness(0) };
 
         public IntegerUpDown()
@@ -92,18 +86,6 @@ namespace Xceed.Wpf.Toolkit
             set { SetValue(MinimumProperty, value); }
         }
 
-        public int Maximum
-        {
-            get { return (int)GetValue(MaximumProperty); }
-            set { SetValue(MaximumProperty, value); }
-        }
-
-        public int Increment
-        {
-            get { return (int)GetValue(IncrementProperty); }
-            set { SetValue(IncrementProperty, value); }
-        }
-
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             IntegerUpDown self = (IntegerUpDown)d;
@@ -114,7 +96,7 @@ namespace Xceed.Wpf.Toolkit
         {
             int value;
             if (int.TryParse(textBox.Text, out value))
-                Value = Math.Max(Minimum, Math.Min(Maximum, value));
+                Value = Math.Max(Minimum, value);
             else
                 textBox.Text = Value == null ? "" : Value.ToString();
         }
@@ -122,8 +104,8 @@ namespace Xceed.Wpf.Toolkit
         protected override void OnSpin(SpinDirection direction)
         {
             ReadText();
-            long next = (long)(Value ?? 0) + (direction == SpinDirection.Increase ? Increment : -Increment);
-            Value = (int)Math.Max(Minimum, Math.Min(Maximum, next));
+            long next = (long)(Value ?? 0) + (direction == SpinDirection.Increase ? 1 : -1);
+            Value = (int)Math.Max(Minimum, Math.Min(int.MaxValue, next));
             base.OnSpin(direction);
         }
     }

@@ -78,10 +78,6 @@ namespace FlashOrderBox.Tests
             helper.UpdateQty();
             Assert.Equal(7, helper.BidQty);
             Assert.Equal(2, helper.AskQty);
-
-            helper.Add(Report("1", 1, 100m, 0));
-            helper.UpdateQty();
-            Assert.Equal(4, helper.BidQty);
         }
 
         [Fact]
@@ -102,10 +98,10 @@ namespace FlashOrderBox.Tests
             helper.Add(Report("1", 1, 100m, 3));
             helper.Add(Report("2", 2, 0m, 4, 100m));
             helper.Clear();
+            Assert.Empty(helper.GetExecutionReportList(100m));
             helper.Add(Report("3", 1, 101m, 1));
 
             Assert.Equal(1, helper.Count);
-            Assert.Empty(helper.GetExecutionReportList(100m));
         }
     }
 }

@@ -93,11 +93,7 @@ namespace Puzzle.Predefine.Enum
         EP_ORDER_TYPE_MATRIX,
         ChangeSymbol,
         TradingAccountSelected,
-        SetSyncSymbol,
-        // The widget's own messages: they come back to it on its channel, so they must not read
-        // as TradingAccountSelected.
-        AccountApply,
-        AccountLock
+        SetSyncSymbol
     }
 }
 
@@ -111,11 +107,8 @@ namespace Puzzle.Predefine.Domains
     {
         public EventPlatformArgs(object sender, Guid guid)
         {
-            Sender = sender;
             Guid = guid;
         }
-
-        public object Sender { get; private set; }
 
         public Guid Guid { get; private set; }
 
@@ -160,7 +153,6 @@ namespace Puzzle.Predefine.Domains
     {
         public AccountApplyEventPlatformArgs(object sender, Guid guid) : base(sender, guid)
         {
-            EventPlatformChannel = EventPlatformChannelEnum.AccountApply;
         }
 
         public TradingAccount TradingAccount { get; set; }
@@ -173,7 +165,6 @@ namespace Puzzle.Predefine.Domains
     {
         public AccountLockEventPlatformArgs(object sender, Guid guid) : base(sender, guid)
         {
-            EventPlatformChannel = EventPlatformChannelEnum.AccountLock;
         }
 
         public bool LockAccount { get; set; }

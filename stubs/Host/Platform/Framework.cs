@@ -71,11 +71,6 @@ namespace I4Framework
             }
             return defaultValue;
         }
-
-        public static void SetAppGlobalPermanentData(string key, string value)
-        {
-            appGlobalPermanentData[key] = value;
-        }
         #endregion
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace FlashOrderBox.Views
         List<ExecutionReport> list_report = new List<ExecutionReport>();
 		List<int> list_reportTime = new List<int>();
         /// <summary>
-        /// Popup for one price row and one side: it totals the resting market orders there and on
+        /// Popup for one price row and one side: it totals the resting limit orders there and on
         /// OK raises or lowers that total.
         /// </summary>
         public ChangeOrderWindow(FlashOrderBoxView p, int side, int synthetic)
@@ -90,7 +90,7 @@ namespace FlashOrderBox.Views
                                 // synthetic value the starting quantity stays 0.
                                 if (m_synthetic == 0)
                                 {
-                                    if (er.OrderType == Puzzle.Predefine.Enum.Services.Order.OrderType.Market)
+                                    if (er.OrderType == Puzzle.Predefine.Enum.Services.Order.OrderType.limit)
                                     {
                                         m_qty += er.LeavesQty;
 										list_reportTime.Add(er.TransactDateTime.ToIntTime());
@@ -118,7 +118,7 @@ namespace FlashOrderBox.Views
 							{
 								if (m_synthetic == 0)
 								{
-									if (er.OrderType == Puzzle.Predefine.Enum.Services.Order.OrderType.Market)
+									if (er.OrderType == Puzzle.Predefine.Enum.Services.Order.OrderType.limit)
 									{
 										if(!list_report.Contains(er))
 											list_report.Add(er);

@@ -619,6 +619,7 @@ namespace FlashOrderBox.Views
                     // leaves it armed.
                     ChangeOrderPrice = 0;
                     enableChangePrice = false;
+                    changePriceEnded = true;
 
                     //恢復滑鼠圖標
                     for (int j = 0; j <= QuoteDataGridItemsSource.Count - 1; j++)
@@ -696,6 +697,7 @@ namespace FlashOrderBox.Views
                     }
                     ChangeOrderPrice = 0;
                     enableChangePrice = false;
+                    changePriceEnded = true;
 
                     //恢復滑鼠圖標
                     for (int j = 0; j <= QuoteDataGridItemsSource.Count - 1; j++)
@@ -808,6 +810,8 @@ namespace FlashOrderBox.Views
             {
                 Grid tag = sender as Grid;
                 string priceStr = "";
+                bool endedMove = changePriceEnded;
+                changePriceEnded = false;
 
                 if (tag.Tag != null)
                 {
@@ -823,14 +827,15 @@ namespace FlashOrderBox.Views
                 commonLogs.Debug(this, "[Grid_MouseLeftButtonUp_Report] strPrice = " + strPrice.ToString());
 
                 // Opens the change-quantity popup for this cell's side at the row's price, except
-                // while a move-orders click is armed.
-                if (!enableChangePrice)
+                // while a move-orders click is armed or when this click ended a move.
+                if (!enableChangePrice && !endedMove)
                 {
                     int side = tag.Name == "grid_ReportSell" ? 2 : 1;
                     changeVolumePrice = strRpWinPrice;
                     enableChangeBuyVolume = side == 1;
                     enableChangeSellVolume = side == 2;
                     changeOrderWin = new ChangeOrderWindow(this, side, 0);
+                    changeOrderWin.Owner = Window.GetWindow(this);
                     changeOrderWin.Show();
                 }
 

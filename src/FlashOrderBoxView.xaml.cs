@@ -549,6 +549,11 @@ namespace FlashOrderBox.Views
         public bool enableChangeBuyVolume = false;
         public bool enableChangeSellVolume = false;
         public bool enableChangePrice = false;
+        /// <summary>
+        /// Set when a report cell's mouse-down ended a move; the mouse-up of that click then opens
+        /// no change-quantity popup.
+        /// </summary>
+        private bool changePriceEnded = false;
 
         /// <summary>
         /// AppSetting FlashOrderBox_ShowQuoteInfo

@@ -71,7 +71,9 @@ namespace Xceed.Wpf.Toolkit
         public IntegerUpDown()
         {
             Content = textBox;
-            textBox.LostFocus += (s, e) => ReadText();
+            // Value follows the text as it is typed; on lost focus the text shows Value again.
+            textBox.TextChanged += (s, e) => ReadText();
+            textBox.LostFocus += (s, e) => textBox.Text = Value == null ? "" : Value.ToString();
         }
 
         public int? Value
@@ -97,13 +99,10 @@ namespace Xceed.Wpf.Toolkit
             int value;
             if (int.TryParse(textBox.Text, out value))
                 Value = Math.Max(Minimum, value);
-            else
-                textBox.Text = Value == null ? "" : Value.ToString();
         }
 
         protected override void OnSpin(SpinDirection direction)
         {
-            ReadText();
             long next = (long)(Value ?? 0) + (direction == SpinDirection.Increase ? 1 : -1);
             Value = (int)Math.Max(Minimum, Math.Min(int.MaxValue, next));
             base.OnSpin(direction);

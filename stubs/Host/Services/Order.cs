@@ -101,6 +101,12 @@ namespace Puzzle.Predefine.Domains.Services.Order
         public int LeavesQty { get; set; }
         public string ExecType { get; set; }
         public DateTime TransactDateTime { get; set; }
+
+        /// <summary>A copy: each report a server sends is a new message.</summary>
+        internal ExecutionReport Copy()
+        {
+            return (ExecutionReport)MemberwiseClone();
+        }
     }
 
     /// <summary>

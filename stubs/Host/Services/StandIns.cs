@@ -125,7 +125,7 @@ namespace Puzzle.Predefine.Interfaces.Services.Order
             Report(working, "Replaced");
         }
 
-        /// <summary>Keeps the order while it has quantity left and tells the widgets.</summary>
+        /// <summary>Keeps the order while it has quantity left and tells the widgets with a copy.</summary>
         private void Report(ExecutionReport report, string execType)
         {
             report.ExecType = execType;
@@ -134,7 +134,7 @@ namespace Puzzle.Predefine.Interfaces.Services.Order
                 reports[report.ReportID] = report;
             else
                 reports.Remove(report.ReportID);
-            OnExecutionReport?.Invoke(report, report.ReportID, true);
+            OnExecutionReport?.Invoke(report.Copy(), report.ReportID, true);
         }
         #endregion
 
@@ -216,7 +216,7 @@ namespace Puzzle.Predefine.Interfaces.Services.Order
 
         public void QueryExecutionReport(string brokerId, string accountId, string txId)
         {
-            Answer(reports.Values.Where(r => r.BrokerID == brokerId && r.Account == accountId).ToList(), OnQueryExecutionReport, txId);
+            Answer(reports.Values.Where(r => r.BrokerID == brokerId && r.Account == accountId).Select(r => r.Copy()).ToList(), OnQueryExecutionReport, txId);
         }
 
         /// <summary>The account's positions in the symbols; every symbol when none is named.</summary>

@@ -1,6 +1,5 @@
 // Stand-in for the host's utility extensions on values it hands to widgets.
 using System;
-using System.Globalization;
 
 namespace Predefine.Utilities
 {
@@ -12,11 +11,11 @@ namespace Predefine.Utilities
             return time.Hour * 10000 + time.Minute * 100 + time.Second;
         }
 
-        /// <summary>Number text as decimal; text that is not a number gives 0.</summary>
+        /// <summary>Number text in the current culture as decimal; text that is not a number gives 0.</summary>
         public static decimal ToDecimal(this string text)
         {
             decimal value;
-            if (!decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out value))
+            if (!decimal.TryParse(text, out value))
                 return 0;
             return value;
         }

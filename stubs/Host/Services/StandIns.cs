@@ -1,9 +1,12 @@
 // Stand-ins for the host's servers behind the order, quote and account services. They keep what
 // the example registers and what the widget sends, and answer from that. There is no matching
-// engine: an order stays working until it is cancelled or changed.
+// engine: an order stays working until it is cancelled or changed. As a server does, they hand out
+// copies of their reports and answer queries after the call has returned.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Windows.Threading;
 using Predefine.Utilities;
 using Puzzle.Predefine.Domains.Services.Order;
 using Puzzle.Predefine.Domains.Services.Quote;
@@ -76,12 +79,32 @@ namespace Puzzle.Predefine.Interfaces.Services.Order
                 return;
             }
 
+            if (order.SubAcctOrder.Count == 0)
+            {
+                Report(NewReport(order, order.BrokerId, order.AccountId, order.OrderQty), "New");
+                return;
+            }
+            // A group order: one working order for each sub-account it is sent to, its quantity by
+            // the group's order type.
+            GrpAcctOrdTypeType type = accounts.Where(a => a.BrokerId == order.BrokerId && a.AccountId == order.AccountId)
+                                              .Select(a => a.GrpAcctOrdType).FirstOrDefault();
+            foreach (SubAcctOrdData sub in order.SubAcctOrder.Where(s => s.SendOrder))
+            {
+                int qty = type == GrpAcctOrdTypeType.SingleMultiplier ? order.OrderQty * sub.QtyOrMtpl
+                        : type == GrpAcctOrdTypeType.MultipleMultiplier ? sub.QtyOrMtpl
+                        : order.OrderQty;
+                Report(NewReport(order, sub.SubBrokerId, sub.SubAccount, qty), "New");
+            }
+        }
+
+        private ExecutionReport NewReport(OrderData order, string brokerId, string account, int qty)
+        {
             ExecutionReport report = new ExecutionReport();
             report.ReportID = (++lastReportID).ToString();
             report.OrderID = report.ReportID;
             report.Symbol = order.Symbol;
-            report.BrokerID = order.BrokerId;
-            report.Account = order.AccountId;
+            report.BrokerID = brokerId;
+            report.Account = account;
             report.BSType = order.BSType;
             report.Side = (int)order.BSType;
             report.OrderType = order.OrderType;
@@ -92,10 +115,9 @@ namespace Puzzle.Predefine.Interfaces.Services.Order
             if (report.Price == 0 && !string.IsNullOrEmpty(order.DisplayPrice))
                 report.Price = TCoreAPI.Util.ConvertToTrade(order.Symbol, order.DisplayPrice);
             report.StopPrice = order.StopPrice.ToDecimal();
-            report.OrderQty = order.OrderQty;
-            report.LeavesQty = order.OrderQty;
-            report.TransactDateTime = DateTime.Now;
-            Report(report, "New");
+            report.OrderQty = qty;
+            report.LeavesQty = qty;
+            return report;
         }
 
         public void CancelOrder(string reportID)
@@ -226,13 +248,24 @@ namespace Puzzle.Predefine.Interfaces.Services.Order
                                         && (symbols == null || symbols.Count == 0 || symbols.Contains(p.Symbol))).ToList();
         }
 
-        /// <summary>Raises the event once per item; the last one is marked isLast.</summary>
+        /// <summary>
+        /// Raises the event once per item, the last one marked isLast, after the call has returned:
+        /// later on the calling thread's dispatcher, or at once on a thread that has none.
+        /// </summary>
         private static void Answer<T>(List<T> items, Action<T, string, bool> answer, string txId)
         {
-            for (int i = 0; i < items.Count; i++)
+            Action raise = () =>
             {
-                answer?.Invoke(items[i], txId, i == items.Count - 1);
-            }
+                for (int i = 0; i < items.Count; i++)
+                {
+                    answer?.Invoke(items[i], txId, i == items.Count - 1);
+                }
+            };
+            Dispatcher dispatcher = Dispatcher.FromThread(Thread.CurrentThread);
+            if (dispatcher != null)
+                dispatcher.BeginInvoke(raise);
+            else
+                raise();
         }
         #endregion
     }

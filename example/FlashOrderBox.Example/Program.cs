@@ -79,7 +79,7 @@ namespace FlashOrderBox.Example
             symbolInfoService.Register(symbolInfo);
             symbolInfoService.Register(optionInfo);
 
-            // One account with a position and a margin, and what it may trade.
+            // One account with a position and a margin.
             TradingAccount account = new TradingAccount { BrokerId = BrokerId, AccountId = AccountId, BrokerName = "Example Broker", DisplayName = "Example " + AccountId, OrderExchange = "CME" };
             orderService.RegisterTradingAccount(account);
             orderService.RegisterPosition(new Position

@@ -114,6 +114,7 @@ namespace FlashOrderBox.Views
                     }
 
                     this.Reset();
+                    this.ReloadColumns();
                 }
             }
             catch (Exception ex)
@@ -130,7 +131,7 @@ namespace FlashOrderBox.Views
         private void ColumnSettingWindow_Closing(object sender, CancelEventArgs e)
         {
             // Closing is cancelled and the window is only hidden, so one instance is reused. Each
-            // later show raises IsVisibleChanged, which re-reads the grid.
+            // later show raises IsVisibleChanged, which re-reads the grid and rebuilds the rows.
             this.Hide();
             // This runs for the title-bar close button too, because Close_Click goes through
             // Close().

@@ -836,6 +836,12 @@ namespace FlashOrderBox.Views
                     enableChangeSellVolume = side == 2;
                     changeOrderWin = new ChangeOrderWindow(this, side, 0);
                     changeOrderWin.Owner = Window.GetWindow(this);
+                    // Right under the cell, so the pointer reaches the popup crossing no other
+                    // report cell (their MouseMove would rewrite strRpWinPrice, read again on OK).
+                    Point corner = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice
+                        .Transform(tag.PointToScreen(new Point(0, tag.ActualHeight)));
+                    changeOrderWin.Left = corner.X;
+                    changeOrderWin.Top = corner.Y;
                     changeOrderWin.Show();
                 }
 

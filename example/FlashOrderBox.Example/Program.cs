@@ -71,15 +71,16 @@ namespace FlashOrderBox.Example
             module.OnInitialized(container);
 
             // A future (tick 0.25) and a call option on it (tick 0.05): prices show two digits.
-            Util.RegisterInstrument(Symbol, new Util.InstrumentInfo { TickSize = "0.25" });
-            Util.RegisterInstrument(OptionSymbol, new Util.InstrumentInfo { TickSize = "0.05" });
+            // The host writes tick sizes in the current culture, as the widget reads them.
+            Util.RegisterInstrument(Symbol, new Util.InstrumentInfo { TickSize = 0.25m.ToString() });
+            Util.RegisterInstrument(OptionSymbol, new Util.InstrumentInfo { TickSize = 0.05m.ToString() });
             SymbolInfoBase symbolInfo = new SymbolInfoBase { Symbol = Symbol, Name = "ES 09/2026" };
             SymbolInfoBase optionInfo = new SymbolInfoBase { Symbol = OptionSymbol, Name = "ES 09/2026 C5000" };
             SymbolInfoService symbolInfoService = new SymbolInfoService();
             symbolInfoService.Register(symbolInfo);
             symbolInfoService.Register(optionInfo);
 
-            // One account with a position and a margin.
+            // One account with a position in each instrument and a margin.
             TradingAccount account = new TradingAccount { BrokerId = BrokerId, AccountId = AccountId, BrokerName = "Example Broker", DisplayName = "Example " + AccountId, OrderExchange = "CME" };
             orderService.RegisterTradingAccount(account);
             orderService.RegisterPosition(new Position
@@ -92,6 +93,15 @@ namespace FlashOrderBox.Example
                 LongFloatProfitByTrade = Price(14.25m), ShortFloatProfitByTrade = Price(1.75m), FloatProfitByTrade = Price(16.00m),
                 LongFloatProfitByDate = Price(14.25m), ShortFloatProfitByDate = Price(1.75m), FloatProfitByDate = Price(16.00m),
                 TodayProfit = Price(4.75m)
+            });
+            orderService.RegisterPosition(new Position
+            {
+                Symbol = OptionSymbol, BrokerID = BrokerId, AccountID = AccountId,
+                SumLongQty = 2, SumShortQty = 0, Quantity = 2, TodayBuyQty = 2, TodaySellQty = 0,
+                LongAvgPrice = Price(124.50m), LongAvgPriceString = "124.50", AveragePriceString = "124.50",
+                LongFloatProfitByTrade = Price(1.10m), FloatProfitByTrade = Price(1.10m),
+                LongFloatProfitByDate = Price(1.10m), FloatProfitByDate = Price(1.10m), TodayProfit = Price(1.10m),
+                DDeltaString = "1.04", DGammaString = "0.0082", DThetaString = "-3.70", DVegaString = "18.24"
             });
             orderService.RegisterBalanceMargin(new BalanceMargin { BrokerID = BrokerId, AccountID = AccountId, CurrencyToClient = "BaseCurrency", ExcessEquity = "150000", TryExcessEquity = "148500" });
 
@@ -114,6 +124,18 @@ namespace FlashOrderBox.Example
                 ShortFloatProfitByDate = Price(6.50m), FloatProfitByDate = Price(6.50m), TodayProfit = Price(6.50m)
             });
             orderService.RegisterBalanceMargin(new BalanceMargin { BrokerID = BrokerId, AccountID = SecondAccountId, CurrencyToClient = "BaseCurrency", ExcessEquity = "80000", TryExcessEquity = "79200" });
+            // The host also keeps the group's own position: the sum of its sub-accounts' (the net
+            // is flat, so it has no average price).
+            orderService.RegisterPosition(new Position
+            {
+                Symbol = Symbol, BrokerID = BrokerId, AccountID = GroupId,
+                SumLongQty = 3, SumShortQty = 3, Quantity = 0, TodayBuyQty = 1, TodaySellQty = 2,
+                LongAvgPrice = Price(4995.50m), LongAvgPriceString = "4995.50",
+                ShortAvgPrice = Price(5003.00m), ShortAvgPriceString = "5003.00",
+                LongFloatProfitByTrade = Price(14.25m), ShortFloatProfitByTrade = Price(8.25m), FloatProfitByTrade = Price(22.50m),
+                LongFloatProfitByDate = Price(14.25m), ShortFloatProfitByDate = Price(8.25m), FloatProfitByDate = Price(22.50m),
+                TodayProfit = Price(11.25m)
+            });
             TradingAccount selected = args.Length > 0 && args[0] == GroupId ? group : account;
 
             // What the accounts may trade, and what the host stores for the widget: the future's

@@ -71,7 +71,7 @@ namespace Xceed.Wpf.Toolkit
         public IntegerUpDown()
         {
             Content = textBox;
-            // Value follows the text as it is typed; on lost focus the text shows Value again.
+            // Value follows the text as it is typed (empty text is no value); on lost focus the text shows Value again.
             textBox.TextChanged += (s, e) => ReadText();
             textBox.LostFocus += (s, e) => textBox.Text = Value == null ? "" : Value.ToString();
         }
@@ -97,7 +97,9 @@ namespace Xceed.Wpf.Toolkit
         private void ReadText()
         {
             int value;
-            if (int.TryParse(textBox.Text, out value))
+            if (string.IsNullOrWhiteSpace(textBox.Text))
+                Value = null;
+            else if (int.TryParse(textBox.Text, out value))
                 Value = Math.Max(Minimum, value);
         }
 

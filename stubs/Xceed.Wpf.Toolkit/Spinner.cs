@@ -71,7 +71,8 @@ namespace Xceed.Wpf.Toolkit
         public IntegerUpDown()
         {
             Content = textBox;
-            // Value follows the text as it is typed (empty text is no value); on lost focus the text shows Value again.
+            // Value follows the text as it is typed (empty text is no value); on lost focus the
+            // text shows Value again.
             textBox.TextChanged += (s, e) => ReadText();
             textBox.LostFocus += (s, e) => textBox.Text = Value == null ? "" : Value.ToString();
         }

@@ -131,9 +131,7 @@ namespace FlashOrderBox.Views
 				
                 intUpDown_qty.Value = m_qty;
 
-                // The bound stops one short of the row count, so the last row's cursor is never
-                // changed.
-                for (int i = 0; i < parent.QuoteDataGridItemsSource.Count() - 1; i++)
+                for (int i = 0; i < parent.QuoteDataGridItemsSource.Count(); i++)
                 {
 					if((parent.QuoteDataGridItemsSource[i].CenterCursor != Cursors.Hand))
 						parent.QuoteDataGridItemsSource[i].CenterCursor = Cursors.Pen;
@@ -160,7 +158,7 @@ namespace FlashOrderBox.Views
                     {
                         Close();
                         parent.changeVolumePrice = "";
-                        for (int i = 0; i < parent.QuoteDataGridItemsSource.Count() - 1; i++)
+                        for (int i = 0; i < parent.QuoteDataGridItemsSource.Count(); i++)
                         {
 							if((parent.QuoteDataGridItemsSource[i].CenterCursor != Cursors.Hand))
 								parent.QuoteDataGridItemsSource[i].CenterCursor = Cursors.Arrow;
@@ -192,7 +190,7 @@ namespace FlashOrderBox.Views
                 parent.enableChangeSellVolume = false;
                 parent.changeVolumePrice = "";
 
-                for (int i = 0; i < parent.QuoteDataGridItemsSource.Count() - 1; i++)
+                for (int i = 0; i < parent.QuoteDataGridItemsSource.Count(); i++)
                 {
 					if((parent.QuoteDataGridItemsSource[i].CenterCursor != Cursors.Hand))
 						parent.QuoteDataGridItemsSource[i].CenterCursor = Cursors.Arrow;
@@ -346,7 +344,7 @@ namespace FlashOrderBox.Views
                 parent.enableChangeBuyVolume = false;
                 parent.enableChangeSellVolume = false; 
                 parent.changeVolumePrice = "";
-                for (int i = 0; i < parent.QuoteDataGridItemsSource.Count() - 1; i++)
+                for (int i = 0; i < parent.QuoteDataGridItemsSource.Count(); i++)
                 {
                     if ((parent.QuoteDataGridItemsSource[i].CenterCursor != Cursors.Hand))
                         parent.QuoteDataGridItemsSource[i].CenterCursor = Cursors.Arrow;

@@ -50,31 +50,20 @@ namespace FlashOrderBox.Views
                 if (askPriceVolume == null || bidPriceVolume == null) return;
                 int qty = 0;
 
-                // Zero until j > 0, so row 0 never takes bids: "price < 0" fails for any positive
-                // price.
+                // Both bounds are worked out again for every row, the first and last included.
                 long next_lvl_up_price = 0;
-                // Sentinel far below no real price, so with fewer than two rows the ask-range
-                // check "price > next_lvl_dp_price" has no real lower bound.
                 long next_lvl_dp_price = 100000000000000;
                 long tag_price = 0;
-                // The last row is never visited, so it keeps its previous Bid/Ask, counts, colours
-                // and snapshots; a change to the bound would change which rows get cleared.
-                for (var j = 0; j < QuoteDataGridItemsSource.Count - 1; j++)
+                for (var j = 0; j < QuoteDataGridItemsSource.Count; j++)
                 {
                     QuoteDataGridItemsSource[j].Bid = "";
                     QuoteDataGridItemsSource[j].Ask = "";
                     tag_price = QuoteDataGridItemsSource[j].PriceLong;
-                    if (j > 0)
-                    {
-                        // A row covers nMergeTick ticks. For example, with a tick of 1 and
-                        // nMergeTick 5, the row at 100 takes bids in [100, 105) and asks in (95,
-                        // 100].
-                        next_lvl_up_price = GetUpPrice(Symbol, tag_price, nMergeTick);
-                    }
-                    if (j < QuoteDataGridItemsSource.Count - 1)
-                    {
-                        next_lvl_dp_price = GetDownPrice(Symbol, tag_price, nMergeTick);
-                    }
+                    // A row covers nMergeTick ticks. For example, with a tick of 1 and
+                    // nMergeTick 5, the row at 100 takes bids in [100, 105) and asks in (95,
+                    // 100].
+                    next_lvl_up_price = GetUpPrice(Symbol, tag_price, nMergeTick);
+                    next_lvl_dp_price = GetDownPrice(Symbol, tag_price, nMergeTick);
 
                     String temp = QuoteDataGridItemsSource[j].Price;
                     bool tryAsk = true;
@@ -231,8 +220,7 @@ namespace FlashOrderBox.Views
                     QuoteDataGridItemsSource[j].Color_TBid = 19;
                 }
 
-                // This pass covers every row, the last one included, so the trade quantity and IV
-                // also reach the row skipped above.
+                // This pass covers every row too, for the trade quantity and IV.
                 for (int j = 0; j < QuoteDataGridItemsSource.Count; j++)
                 {
                     if (QuoteDataGridItemsSource[j].PriceLong == tradingPrice)//上個價格
@@ -871,8 +859,7 @@ namespace FlashOrderBox.Views
         {
             try
             {
-                // As in UpdateBidAskList, the last row is skipped.
-                for (int j = 0; j < QuoteDataGridItemsSource.Count() - 1; j++)
+                for (int j = 0; j < QuoteDataGridItemsSource.Count(); j++)
                 {
                     if (needReset)
                     {

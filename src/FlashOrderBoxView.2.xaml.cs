@@ -931,7 +931,7 @@ namespace FlashOrderBox.Views
                                             dialog.Width = 300;
                                             // This falls back to the main window when the panel is
                                             // not hosted in a window.
-                                            var pw = Window.GetWindow( Window.GetWindow( this ) );
+                                            var pw = Window.GetWindow( this );
                                             if (pw != null) dialog.Owner = pw;
                                             else dialog.Owner = Application.Current.MainWindow;
                                             dialog.txtBlock1.Text = I4Framework.Func.GetResource("FlashOrderBox.Error.1", "铺价委托价格超过涨跌停限制").ToString();

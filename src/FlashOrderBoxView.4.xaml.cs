@@ -516,8 +516,7 @@ namespace FlashOrderBox.Views {
                 saveQuoteData.Clear();
 
                 if (QuoteDataGridItemsSource != null) {
-                    // The loop stops at Count - 1, so the last row of the ladder is never cleared.
-                    for (int i1 = 0; i1 < QuoteDataGridItemsSource.Count - 1; i1++) {
+                    for (int i1 = 0; i1 < QuoteDataGridItemsSource.Count; i1++) {
                         this.QuoteDataGridItemsSource[i1].PriceF = "";
                         this.QuoteDataGridItemsSource[i1].Price = "";
                         this.QuoteDataGridItemsSource[i1].PriceB = "";

@@ -578,9 +578,9 @@ namespace FlashOrderBox.Views
         // long.MinValue means not yet set, so the current centerLinePrice is taken as the starting value.
         if (this.last_centerLinePrice == long.MinValue)
           this.last_centerLinePrice = this.centerLinePrice;
-        // Stops two rows before the end so that index + 1 is always valid; the last two rows are
-        // never recoloured here.
-        for (int index = 0; index < this.QuoteDataGridItemsSource.Count - 2; ++index)
+        // Stops one row before the end so that index + 1 is always valid; the last row is never
+        // recoloured here.
+        for (int index = 0; index < this.QuoteDataGridItemsSource.Count - 1; ++index)
         {
           QuoteDataViewModel dataGridItemsSource1 = this.QuoteDataGridItemsSource[index];
           QuoteDataViewModel dataGridItemsSource2 = this.QuoteDataGridItemsSource[index + 1];
@@ -778,7 +778,7 @@ namespace FlashOrderBox.Views
                 int count = 0;
                 while (this.nCenterPrice != long.MinValue)
                 {
-                  if (count > 100)
+                  if (++count > 100)
                     break;
                   if (flag)
                   {
@@ -815,7 +815,7 @@ namespace FlashOrderBox.Views
                 int count = 0;
                 while (this.nCenterPrice != long.MinValue)
                 {
-                  if (count > 100)
+                  if (++count > 100)
                     break;
                   if (!(this.nCenterPrice < this.AskPrice[0] && this.nCenterPrice > this.BidPrice[0]) || this.nCenterPrice == this.tradingPrice)
                     break;
@@ -832,7 +832,7 @@ namespace FlashOrderBox.Views
                 int count = 0;
                 while (this.nCenterPrice != long.MinValue)
                 {
-                  if (count > 100)
+                  if (++count > 100)
                     break;
                   if (flag)
                   {
@@ -863,7 +863,7 @@ namespace FlashOrderBox.Views
                 int count = 0;
                 while (this.nCenterPrice != long.MinValue)
                 {
-                  if (count > 100)
+                  if (++count > 100)
                     break;
                   if (!(this.nCenterPrice < this.AskPrice[0] && this.nCenterPrice > this.BidPrice[0]) || this.nCenterPrice == this.tradingPrice)
                     break;

@@ -175,9 +175,9 @@ namespace FlashOrderBox.Views
                 // locked.
                 lock (list_all_report)
                 {
-                    // Only reports that still have leaving quantity are buffered; filled or
-                    // cancelled ones carry nothing to show.
-                    if(report.LeavesQty > 0)
+                    // Only reports that still have leaving quantity are buffered, or the fill or
+                    // cancel of a buffered order, so that the replay drops that order again.
+                    if(report.LeavesQty > 0 || list_all_report.Exists(r => r.ReportID == report.ReportID))
                         list_all_report.Add(report);
                 }
                 return;
@@ -227,8 +227,8 @@ namespace FlashOrderBox.Views
         }
 
         /// <summary>
-        /// Rebuilds order state from scratch. The maps are cleared before the readiness check, so
-        /// while not ready the grid and buttons are redrawn empty.
+        /// Rebuilds order state from scratch and redraws the grid and buttons. The maps are
+        /// cleared before the readiness check, so while not ready they are redrawn empty.
         /// </summary>
         private void ReLoadReport()
         {
@@ -272,6 +272,8 @@ namespace FlashOrderBox.Views
                     }
                 }
             }
+            UpdateBidAskGrid();
+            UpdateCancelButton();
         }
         
         /// <summary>

@@ -93,9 +93,7 @@ namespace FlashOrderBox.Views {
                     QuoteSummary.TradeVolume = quote.TradeVolumeString;
                     QuoteSummary.lReference = quote.ReferencePrice;
                     QuoteSummary.lUpper = quote.UpperLimitPrice;
-                    // This assigns LowerLimitPrice to lLow, replacing the LowPrice stored a few
-                    // lines above, so lLow ends up holding the lower limit.
-                    QuoteSummary.lLow = quote.LowerLimitPrice;
+                    QuoteSummary.lLower = quote.LowerLimitPrice;
                     QuoteSummary.Bid = quote.BidString;
                     QuoteSummary.Ask = quote.AskString;
                     QuoteSummary.lBid = quote.Bid;
@@ -121,7 +119,7 @@ namespace FlashOrderBox.Views {
                     }
                 }
                 // The three cases share most of their steps. They differ in how the best bid and
-                // ask are chosen, in how the ladder is recentred, and in whether isFirstQuote gets
+                // ask are chosen, in how the ladder is recentred, and in when isFirstQuote gets
                 // cleared.
                 switch (quote.SymbolType) {
                     case SymbolType.Index:
@@ -208,9 +206,8 @@ namespace FlashOrderBox.Views {
                         bestBid = quote.Bid;
                         // For an index the centre is the midpoint of top-of-book Ask and Bid,
                         // using integer division. For example, 105 and 100 give 102. If either
-                        // side is long.MinValue the sum overflows or goes far negative, so the
-                        // centre is meaningless then.
-                        centerLinePrice = (bestAsk + bestBid) / 2;
+                        // side is long.MinValue there is no centre, and it stays long.MinValue.
+                        centerLinePrice = (bestAsk == long.MinValue || bestBid == long.MinValue) ? long.MinValue : (bestAsk + bestBid) / 2;
                         int bidQuantity = 0;
                         int askQuantity = 0;
                         // Trade side and quantity are taken only when cumulative volume has grown,
@@ -267,9 +264,8 @@ namespace FlashOrderBox.Views {
                         if (bSetScoll) {
                             bSetScoll = false;
                         }
-                        // For an index isFirstQuote is not cleared here, so this initial ladder
-                        // setup runs on every index quote.
                         if (isFirstQuote) {
+                            isFirstQuote = false;
                             if (isFirstSetPrice) {
                                 UpdateListPriceUnit(nCenterPrice, quote.Symbol);
                                 UpdateListQty();
@@ -368,7 +364,7 @@ namespace FlashOrderBox.Views {
                         bestAsk = quote.BestAsk;
                         if (bestBid == long.MinValue) bestBid = quote.Bid;
                         if (bestAsk == long.MinValue) bestAsk = quote.Ask;
-                        centerLinePrice = (bestAsk + bestBid) / 2;
+                        centerLinePrice = (bestAsk == long.MinValue || bestBid == long.MinValue) ? long.MinValue : (bestAsk + bestBid) / 2;
                         bidQuantity = 0;
                         askQuantity = 0;
                         if (m_tradeVolume < quote.TradeVolume) {
@@ -520,7 +516,7 @@ namespace FlashOrderBox.Views {
                         bestAsk = quote.BestAsk;
                         if (bestBid == long.MinValue) bestBid = quote.Bid;
                         if (bestAsk == long.MinValue) bestAsk = quote.Ask;
-                        centerLinePrice = (bestAsk + bestBid) / 2;
+                        centerLinePrice = (bestAsk == long.MinValue || bestBid == long.MinValue) ? long.MinValue : (bestAsk + bestBid) / 2;
                         bidQuantity = 0;
                         askQuantity = 0;
                         if (m_tradeVolume < quote.TradeVolume) {

@@ -1378,9 +1378,7 @@ namespace FlashOrderBox.Views
                     }
 
                     #region 設定單欄位的數值
-                    // The loop stops at Count - 1, so the last row keeps its own colours and font
-                    // size.
-                    for (int id = 0; id < this.QuoteDataGridItemsSource.Count - 1; id++)
+                    for (int id = 0; id < this.QuoteDataGridItemsSource.Count; id++)
                     {
                         this.QuoteDataGridItemsSource[id].Color_Bid = (int)OrderBookTextColorEnum.ColorIndex3;
                         this.QuoteDataGridItemsSource[id].Color_Ask = (int)OrderBookTextColorEnum.ColorIndex1;

@@ -820,7 +820,7 @@ namespace FlashOrderBox.Views
         }
 
         [DllImport("kernel32.dll")]
-        private static extern int GetPrivateProfileString(string lpApplicationName, string lpKeyName, string lpDefault, char[] lprReturnedString, int nSize, string lpFileName);
+        private static extern int GetPrivateProfileString(string lpApplicationName, string lpKeyName, string lpDefault, [Out] char[] lprReturnedString, int nSize, string lpFileName);
 
         /// <summary>
         /// 表示ini文件中指定section节点下所有的key,以string数组形式返回

@@ -81,6 +81,9 @@ namespace FlashOrderBox.DataModels
         private long _lUpper = long.MinValue;
         public long lUpper { get { return _lUpper; } set { Set(ref _lUpper, value); } }
 
+        private long _lLower = long.MinValue;
+        public long lLower { get { return _lLower; } set { Set(ref _lLower, value); } }
+
         private long _lBid = long.MinValue;
         public long lBid { get { return _lBid; } set { Set(ref _lBid, value); } }
 
@@ -119,6 +122,7 @@ namespace FlashOrderBox.DataModels
             lLow = long.MinValue;
             lReference = long.MinValue;
             lUpper = long.MinValue;
+            lLower = long.MinValue;
             lBid = long.MinValue;
             lAsk = long.MinValue;
             lDelta = long.MinValue;
